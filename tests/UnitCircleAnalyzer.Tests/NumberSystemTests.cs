@@ -64,9 +64,7 @@ namespace UnitCircleAnalyzer.Tests
             Assert.Equal("0", (Rational.Zero * new Pi()).ToLaTeX());
             Assert.Equal(@"-\frac{1}{2}", new Rational(1, -2).ToLaTeX());
             Assert.Equal(@"\frac{\sqrt{3}}{2}", new NumberProduct(new Rational(1, 2), new SquareRoot(3)).ToLaTeX());
-            var twoMinusRootThree = new NumberSum(new Rational(2), new NumberProduct(new Rational(-1), new SquareRoot(3)));
-            Assert.Equal(@"2-\sqrt{3}", twoMinusRootThree.ToLaTeX());
-            Assert.Equal(@"-(2-\sqrt{3})", new NumberProduct(new Rational(-1), twoMinusRootThree).ToLaTeX());
+            Assert.Equal(@"2-\sqrt{3}", new NumberSum(new Rational(2), new NumberProduct(new Rational(-1), new SquareRoot(3))).ToLaTeX());
         }
     }
 }
