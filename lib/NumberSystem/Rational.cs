@@ -76,7 +76,5 @@ namespace NumberSystem
         public override bool Equals(object? obj) => Equals(obj as Rational);
 
         public override int GetHashCode() => HashCode.Combine(Numerator, Denominator);
-
-        public override string ToString() => Denominator.IsOne ? Numerator.ToString() : $"{Numerator}/{Denominator}";
     }
 }
