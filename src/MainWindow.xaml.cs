@@ -273,8 +273,8 @@ namespace UnitCircleAnalyzer
             // Cos label (bottom side)
             var cosLabelEl = CreateLaTeXElement(AngleLabelLaTeX(TrigFunctionKind.Cos));
             var cosBottomMid = new Point((originScreen.X + footScreen.X) / 2, originScreen.Y);
-            double normRad = Util.NormalizeDegree(_vm.SelectedRadian);
-            bool cosBelow = normRad <= 180.0;
+            double normalizedDegree = Util.RadianToNormalizedDegree(_vm.SelectedRadian);
+            bool cosBelow = normalizedDegree <= 180.0;
             AddLegLabelVertical(cosBottomMid, cosLabelEl, cosBelow);
 
             var coordLabel = BuildCoordinateLabel();

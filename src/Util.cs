@@ -28,7 +28,7 @@ namespace UnitCircleAnalyzer
             Canvas.SetTop(dot, screen.Y - radius);
             return dot;
         }
-        public static double NormalizeDegree(double radian)
+        public static double RadianToNormalizedDegree(double radian)
         {
             // C# % keeps the sign of the dividend, so negative results are shifted up. For
             // example, -π/2 gives -90, which becomes 270. 2π gives 0.
