@@ -194,8 +194,7 @@ namespace UnitCircleAnalyzer
             }
 
             // 그 외 지점은 근사 라디안으로 적용.
-            double radianExact = degreeRaw * Math.PI / 180.0;
-            ApplyApproxAngle(radianExact);
+            ApplyApproxAngle(degreeRaw * Math.PI / 180.0);
         }
 
         /// <summary>
@@ -338,7 +337,7 @@ namespace UnitCircleAnalyzer
             SelectedPiCoefficient = null;
             HasSelection = true;
             // Passing null clears the selection on every special-angle button.
-            UpdateSpecialAngleSelection(null!);
+            UpdateSpecialAngleSelection(null);
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
