@@ -347,8 +347,8 @@ namespace UnitCircleAnalyzer
                 var labelMath = new Point(1.32 * Math.Cos(theta), 1.32 * Math.Sin(theta));
                 var labelScreen = _unitCirclePlane.ToScreenPoint(labelMath);
 
-                var piLabelEl = (normalized * new NumberSystem.Pi()).ToCanvas(18);
-                var degreeLabelEl = NumberSystem.LaTexRenderer.Render($"{special.NormalizedDegree}^{{\\circ}}", 18, brush: Brushes.Red);
+                var piLabelEl = (normalized * new NumberSystem.Pi()).ToCanvas(TrigFontSize);
+                var degreeLabelEl = NumberSystem.LaTexRenderer.Render($"{special.NormalizedDegree}^{{\\circ}}", TrigFontSize, brush: Brushes.Red);
 
                 var combinedPanel = new StackPanel
                 {
@@ -556,11 +556,11 @@ namespace UnitCircleAnalyzer
             // decimal.
             if (_vm.SelectedPiCoefficient is { } coef)
             {
-                angleLabel = (coef * new NumberSystem.Pi()).ToCanvas(18);
+                angleLabel = (coef * new NumberSystem.Pi()).ToCanvas(TrigFontSize);
             }
             else
             {
-                angleLabel = LaTexRenderer.Render(DecimalText(_vm.SelectedRadian), 18, padding: 1);
+                angleLabel = LaTexRenderer.Render(DecimalText(_vm.SelectedRadian), TrigFontSize, padding: 1);
             }
 
             angleLabel.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
