@@ -1,4 +1,3 @@
-using System.Windows.Media;
 using UnitCircleAnalyzer;
 using NumberSystem;
 using System.Diagnostics;
